@@ -59,15 +59,15 @@ namespace Braroro.Elvovia.TC.Omnia.HereAdapter.BusinessLogic
                                                                                       null,
                                                                                       ag.Last().CumulativeLength));
 
-                                         // The query is deferred: the cached object is the query
-                                         // itself, so the topology query and Path construction run
-                                         // again on every enumeration.
+                                         // The paths are loaded once, below, so the cached object
+                                         // holds them as read and no enumeration queries the
+                                         // topology again.
                                          return new Path(pathGroup.First().PathLength, arcs)
                                          {
                                              Id = pathGroup.First().IdPath,
                                              Guid = Guid.Parse(pathGroup.First().PathGuid)
                                          };
-                                     });
+                                     }).ToList();
 
                 // A duration of zero or less disables caching, so every call queries the topology
                 // again.
