@@ -23,7 +23,7 @@ namespace Braroro.Elvovia.TC.Omnia.HereAdapter
             this.RegisterConfig<IHereAdapterConfig, HereAdapterConfig>();
             RegisterType<IPathTravelTimeCalculator, PathTravelTimeCalculator>();
             RegisterType<IPathBaseMeasuresRepository, PathBaseMeasuresRepository>();
-            RegisterType<IPathNodeFilter, MaximumIntermediatePointsnNodeFilter>();
+            RegisterType<IPathNodeFilter, MaximumIntermediatePointsNodeFilter>();
             RegisterType<IPathTravelTimeProvider, HereTravelTimeProvider>();
             RegisterType<IPathProvider, PathProvider>();
             RegisterType<IMeasurementRepository, MisticMeasurementRepository>();

@@ -10,11 +10,11 @@ namespace Braroro.Elvovia.TC.Omnia.HereAdapter.BusinessLogic
     /// Thins a path to the configured number of intermediate points spaced evenly by length,
     /// keeping the original first and last nodes.
     /// </summary>
-    public class MaximumIntermediatePointsnNodeFilter : IPathNodeFilter
+    public class MaximumIntermediatePointsNodeFilter : IPathNodeFilter
     {
         private readonly IHereAdapterConfig config;
 
-        public MaximumIntermediatePointsnNodeFilter(IHereAdapterConfig config)
+        public MaximumIntermediatePointsNodeFilter(IHereAdapterConfig config)
         {
             this.config = config ?? throw new ArgumentNullException(nameof(config));
         }
